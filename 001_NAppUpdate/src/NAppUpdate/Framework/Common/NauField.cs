@@ -6,4 +6,16 @@ namespace NAppUpdate.Framework.Common
   [Serializable]
   [ComVisible(false)]
   public delegate void ReportProgressDelegate(UpdateProgressInfo currentStatus);
+
+  [AttributeUsage(AttributeTargets.Property)]
+  [ComVisible(false)]
+  public class NauFieldAttribute : Attribute
+  {
+    public NauFieldAttribute(string alias)
+    {
+      Alias = alias;
+    }
+
+    public string Alias { get; }
+  }
 }

@@ -9,8 +9,9 @@ namespace NAppUpdate.Framework.Utils
   [ComVisible(false)]
   public static class PermissionsCheck
   {
-    private static readonly IdentityReferenceCollection RgIdRefCol = WindowsIdentity.GetCurrent().Groups;
-    private static readonly string UserSid = WindowsIdentity.GetCurrent().User.Value;
+    // read when asked, so that IsDirectory works where the runtime has no Windows identity
+    private static IdentityReferenceCollection RgIdRefCol => WindowsIdentity.GetCurrent().Groups;
+    private static string UserSid => WindowsIdentity.GetCurrent().User.Value;
 
     /// <summary>
     /// Described in detail here: http://support.microsoft.com/kb/310316

@@ -1,0 +1,11 @@
+namespace NAppUpdate.Framework.Conditions
+{
+  using System;
+  using System.Runtime.InteropServices;
+
+  [Serializable]
+  [ComVisible(false)]
+  public class BooleanCondition
+  {
+  }
+}
