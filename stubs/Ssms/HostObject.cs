@@ -5,7 +5,6 @@ namespace Ssms
 {
   using System;
   using System.IO;
-  using System.Linq;
   using System.Reflection;
   using System.Runtime.Remoting;
   using System.Runtime.Remoting.Messaging;
