@@ -63,10 +63,16 @@ namespace SqlSmashTests
     [Fact]
     public void AVersionWhoseHelperIsNotDeployedIsLoggedNotThrown()
     {
-      string log = During(() => Connect(StringTable.Get(-2097883111) + ".0"));
+      SqlSmash addIn = null;
+      string log = During(() => addIn = Connect(StringTable.Get(-2097883111) + ".0"));
 
       Assert.Contains("ERROR SqlSmash.Bootstrapper - -2097882911", log);
       Assert.DoesNotContain("AddIn.get_DTE", _mHostCalls.ToString());
+      addIn.OnStartupComplete(ref _mCustom);
+      Assert.Equal(vsCommandStatus.vsCommandStatusUnsupported, QueryStatus(addIn, Command, vsCommandStatusTextWanted.vsCommandStatusTextWantedNone));
+      Assert.False(Exec(addIn, Command, vsCommandExecOption.vsCommandExecOptionDoDefault));
+      addIn.OnBeginShutdown(ref _mCustom);
+      addIn.OnDisconnection(ext_DisconnectMode.ext_dm_HostShutdown, ref _mCustom);
     }
 
     #endregion

@@ -192,17 +192,17 @@ public class SqlSmash : IRegularAddIn, IDTCommandTarget
 
   public void Cleanup()
   {
-    _mHelper.Cleanup();
+    _mHelper?.Cleanup();
   }
 
   public void OnAddInsUpdate(ref Array custom)
   {
-    _mHelper.AddInsUpdate(ref custom);
+    _mHelper?.AddInsUpdate(ref custom);
   }
 
   public void OnStartupComplete(ref Array custom)
   {
-    _mHelper.StartupComplete(ref custom);
+    _mHelper?.StartupComplete(ref custom);
   }
 
   public void OnBeginShutdown(ref Array custom)
@@ -212,7 +212,7 @@ public class SqlSmash : IRegularAddIn, IDTCommandTarget
       mccd.Stop();
     }
 
-    _mHelper.BeginShutdown(ref custom);
+    _mHelper?.BeginShutdown(ref custom);
   }
 
   public void Exec(string commandName, vsCommandExecOption executeOption, ref object varIn, ref object varOut, ref bool handled)
@@ -223,8 +223,8 @@ public class SqlSmash : IRegularAddIn, IDTCommandTarget
       return;
     }
 
-    _mHelper.Exec(commandName);
-    handled = true;
+    _mHelper?.Exec(commandName);
+    handled = _mHelper != null;
   }
 
   public void QueryStatus(string commandName, vsCommandStatusTextWanted neededText, ref vsCommandStatus status, ref object commandText)
@@ -234,7 +234,7 @@ public class SqlSmash : IRegularAddIn, IDTCommandTarget
       return;
     }
 
-    _mHelper.QueryStatus(commandName, ref status);
+    _mHelper?.QueryStatus(commandName, ref status);
   }
 
   private void StartAssemblyResolver()
