@@ -30,7 +30,7 @@ public class SqlSmash : IRegularAddIn, IDTCommandTarget
 // ReSharper disable once InconsistentNaming
   private IHelper _mHelper;
 
-  private static AssemblyResolver mccd;
+  private static AssemblyResolver _mAssemblyResolver;
   private SSMSVersion SsmsVer;
 
   public void OnConnection(object application, Extensibility.ext_ConnectMode connectMode, object addInInst, ref Array custom)
@@ -207,9 +207,9 @@ public class SqlSmash : IRegularAddIn, IDTCommandTarget
 
   public void OnBeginShutdown(ref Array custom)
   {
-    if (mccd != null)
+    if (_mAssemblyResolver != null)
     {
-      mccd.Stop();
+      _mAssemblyResolver.Stop();
     }
 
     _mHelper?.BeginShutdown(ref custom);
@@ -239,7 +239,7 @@ public class SqlSmash : IRegularAddIn, IDTCommandTarget
 
   private void StartAssemblyResolver()
   {
-    mccd = new AssemblyResolver(SsmsVer);
-    mccd.Start();
+    _mAssemblyResolver = new AssemblyResolver(SsmsVer);
+    _mAssemblyResolver.Start();
   }
 }
