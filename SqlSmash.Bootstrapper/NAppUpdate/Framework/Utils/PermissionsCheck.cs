@@ -10,7 +10,7 @@ namespace NAppUpdate.Framework.Utils
   public static class PermissionsCheck
   {
     // read when asked, so that IsDirectory works where the runtime has no Windows identity
-    private static IdentityReferenceCollection RgIdRefCol => WindowsIdentity.GetCurrent().Groups;
+    private static IdentityReferenceCollection UserGroups => WindowsIdentity.GetCurrent().Groups;
     private static string UserSid => WindowsIdentity.GetCurrent().User.Value;
 
     /// <summary>
@@ -46,11 +46,11 @@ namespace NAppUpdate.Framework.Utils
       {
         if ((rule.AccessControlType == AccessControlType.Deny) &&
             ((rule.FileSystemRights & FileSystemRights.WriteData) == FileSystemRights.WriteData))
-          if ((RgIdRefCol.Contains(rule.IdentityReference)) || (rule.IdentityReference.Value == UserSid)) deny = true;
+          if ((UserGroups.Contains(rule.IdentityReference)) || (rule.IdentityReference.Value == UserSid)) deny = true;
 
         if ((rule.AccessControlType == AccessControlType.Allow) &&
             ((rule.FileSystemRights & FileSystemRights.WriteData) == FileSystemRights.WriteData))
-          if ((RgIdRefCol.Contains(rule.IdentityReference)) || (rule.IdentityReference.Value == UserSid)) allow = true;
+          if ((UserGroups.Contains(rule.IdentityReference)) || (rule.IdentityReference.Value == UserSid)) allow = true;
       }
 
       return allow && !deny;
