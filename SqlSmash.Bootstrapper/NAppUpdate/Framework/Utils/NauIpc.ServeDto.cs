@@ -6,13 +6,17 @@ namespace NAppUpdate.Framework.Utils
   {
     private sealed partial class ServeDto
     {
-      public void PipeHandleSet(SafeFileHandle pipeHandle) => _mPipeHandle = pipeHandle;
+      public SafeFileHandle PipeHandle
+      {
+        get => _mPipeHandle;
+        set => _mPipeHandle = value;
+      }
 
-      public SafeFileHandle PipeHandle() => _mPipeHandle;
-
-      public void PipeConnectSuccessSet(int pipeConnectSucceeded) => _mPipeConnectSucceeded = pipeConnectSucceeded;
-
-      public int PipeConnectSuccessGet() => _mPipeConnectSucceeded;
+      public int PipeConnectSucceeded
+      {
+        get => _mPipeConnectSucceeded;
+        set => _mPipeConnectSucceeded = value;
+      }
     }
   }
 }

@@ -69,10 +69,10 @@ namespace NAppUpdate.Framework.Utils
                                                     0, 
                                                     IntPtr.Zero))
       {
-        serveDto.PipeHandleSet(pipeHandle);
+        serveDto.PipeHandle = pipeHandle;
 
         // one-time pipe is created, don't continue if that failed for whatever reason
-        if (serveDto.PipeHandle().IsInvalid)
+        if (serveDto.PipeHandle.IsInvalid)
         {
           return null;
         }
@@ -93,13 +93,13 @@ namespace NAppUpdate.Framework.Utils
         serveDto.WaitHandle.WaitOne(10000);
 
         // if we weren't connected, the server side didn't get the running process in the required time
-        if (serveDto.PipeConnectSuccessGet() == 0)
+        if (serveDto.PipeConnectSucceeded == 0)
         {
           return null;
         }
 
         // server-side is waiting for a signal that we're connected, blocking call in every case!
-        using (var pipeFs = new FileStream(serveDto.PipeHandle(), FileAccess.Write, (int)PipeBufferSize, true))
+        using (var pipeFs = new FileStream(serveDto.PipeHandle, FileAccess.Write, (int)PipeBufferSize, true))
         {
           var formatter = new BinaryFormatter();
           formatter.Serialize(pipeFs, dto);
@@ -122,7 +122,7 @@ namespace NAppUpdate.Framework.Utils
 
       try
       {
-        serveDto.PipeConnectSuccessSet(ConnectNamedPipe(serveDto.PipeHandle(), IntPtr.Zero));
+        serveDto.PipeConnectSucceeded = ConnectNamedPipe(serveDto.PipeHandle, IntPtr.Zero);
       }
       catch
       {
