@@ -153,8 +153,7 @@ namespace NAppUpdate.Framework.Utils
 
         using (var pipeFs = new FileStream(pipeHandle, FileAccess.Read, (int)PipeBufferSize, true))
         {
-          var deserializeOne = new BinaryFormatter().Deserialize(pipeFs);
-          return deserializeOne;
+          return new BinaryFormatter().Deserialize(pipeFs);
         }
       }
     }
@@ -194,14 +193,14 @@ namespace NAppUpdate.Framework.Utils
 
         string copyFullPath = Path.Combine(targetDirectoryPath, d);
         FileSystem.CreateDirectoryStructure(copyFullPath);
-        File.Copy(depFullPath, Path.Combine(targetDirectoryPath, d), true);
+        File.Copy(depFullPath, copyFullPath, true);
       }
     }
 
     [Serializable]
     internal sealed class NauDto
     {
-      public NAppUpdate.Framework.Common.NauConfigurations Configuration { get; set; }
+      public NauConfigurations Configuration { get; set; }
       public IList<IUpdateTask> Tasks { get; set; }
       public List<LogItem> Log { get; set; }
       public string ExecutingProcess { get; set; }
