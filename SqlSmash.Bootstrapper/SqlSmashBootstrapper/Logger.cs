@@ -10,7 +10,7 @@ namespace SqlSmashBootstrapper
   // ReSharper disable once InconsistentNaming
   public class Logger
   {
-    #region Erros
+    #region Infos
 
     public static void Info(string info) => Log.Info(info);
 
